@@ -13,7 +13,7 @@ namespace ViceTelegramCommunications
 		{
 			try
 			{
-				Bot = new TelegramBotClient("YOUR_TELEGRAM_BOT_TOKEN");
+				Bot = new TelegramBotClient(new TelegramBotClientOptions(Environment.GetEnvironmentVariable("TELEGRAM_BOT_TOKEN"), Environment.GetEnvironmentVariable("TELEGRAM_API_URL")));
 				GetLogOptions = GetDefauldLogOptions;
 			}
 			catch (Exception ex)
@@ -46,9 +46,9 @@ namespace ViceTelegramCommunications
 				logOptions = GetDefauldLogOptions();
 				//If we cant get options, we will send a message to channel directly
 				if (IsDevelopment)
-					await Bot.SendTextMessageAsync("@service_alerts_test", ServiceName + " >>\n\U0001F534 Error: Can`t UpdateLogOptionsAsync");
+					await Bot.SendMessage("@service_alerts_test", ServiceName + " >>\n\U0001F534 Error: Can`t UpdateLogOptionsAsync");
 				else
-					await Bot.SendTextMessageAsync("@service_alerts", ServiceName + " >>\n\U0001F534 Error: Can`t UpdateLogOptionsAsync");
+					await Bot.SendMessage("@service_alerts", ServiceName + " >>\n\U0001F534 Error: Can`t UpdateLogOptionsAsync");
 			}
 		}
 
@@ -69,9 +69,9 @@ namespace ViceTelegramCommunications
 			try
 			{
 				if (IsDevelopment)
-					await Bot.SendTextMessageAsync("@service_alerts_test", ServiceName + " >>\nHello, world!");
+					await Bot.SendMessage("@service_alerts_test", ServiceName + " >>\nHello, world!");
 				else
-					await Bot.SendTextMessageAsync("@service_alerts", ServiceName + " >>\nHello, world!\nNew release started!");
+					await Bot.SendMessage("@service_alerts", ServiceName + " >>\nHello, world!\nNew release started!");
 			}
 			catch (Exception ex)
 			{
@@ -83,7 +83,7 @@ namespace ViceTelegramCommunications
 		{
 			try
 			{
-				await Bot.SendTextMessageAsync(forWho, message);
+				await Bot.SendMessage(forWho, message);
 			}
 			catch (Exception ex)
 			{
@@ -105,9 +105,9 @@ namespace ViceTelegramCommunications
 				{
 					//If we cant get options, we will send everything
 					if (IsDevelopment)
-						await Bot.SendTextMessageAsync("@service_alerts_test", ServiceName + " >>\n\U0001F7E2 Info: " + message);
+						await Bot.SendMessage("@service_alerts_test", ServiceName + " >>\n\U0001F7E2 Info: " + message);
 					else
-						await Bot.SendTextMessageAsync("@service_alerts", ServiceName + " >>\n\U0001F7E2 Info: " + message);
+						await Bot.SendMessage("@service_alerts", ServiceName + " >>\n\U0001F7E2 Info: " + message);
 				}
 			}
 			catch (Exception ex)
@@ -130,9 +130,9 @@ namespace ViceTelegramCommunications
 				{
 					//If we cant get options, we will send everything
 					if (IsDevelopment)
-						await Bot.SendTextMessageAsync("@service_alerts_test", ServiceName + " >>\n\U0001F7E1 Warning: " + message);
+						await Bot.SendMessage("@service_alerts_test", ServiceName + " >>\n\U0001F7E1 Warning: " + message);
 					else
-						await Bot.SendTextMessageAsync("@service_alerts", ServiceName + " >>\n\U0001F7E1 Warning: " + message);
+						await Bot.SendMessage("@service_alerts", ServiceName + " >>\n\U0001F7E1 Warning: " + message);
 				}
 			}
 			catch (Exception ex)
@@ -156,9 +156,9 @@ namespace ViceTelegramCommunications
 				if (ShouldLogDebug)
 				{
 					if (IsDevelopment)
-						await Bot.SendTextMessageAsync("@service_alerts_test", ServiceName + " >>\nDebug: " + message);
+						await Bot.SendMessage("@service_alerts_test", ServiceName + " >>\nDebug: " + message);
 					else
-						await Bot.SendTextMessageAsync("@service_alerts", ServiceName + " >>\nDebug: " + message);
+						await Bot.SendMessage("@service_alerts", ServiceName + " >>\nDebug: " + message);
 				}
 
 			}
@@ -182,9 +182,9 @@ namespace ViceTelegramCommunications
 				{
 					//If we cant get options, we will send everything
 					if (IsDevelopment)
-						await Bot.SendTextMessageAsync("@service_alerts_test", ServiceName + " >>\n\U0001F534 Error: " + message);
+						await Bot.SendMessage("@service_alerts_test", ServiceName + " >>\n\U0001F534 Error: " + message);
 					else
-						await Bot.SendTextMessageAsync("@service_alerts", ServiceName + " >>\n\U0001F534 Error: " + message);
+						await Bot.SendMessage("@service_alerts", ServiceName + " >>\n\U0001F534 Error: " + message);
 				}
 			}
 			catch (Exception ex)

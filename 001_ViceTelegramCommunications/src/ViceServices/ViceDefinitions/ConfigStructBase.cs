@@ -1,0 +1,9 @@
+namespace ViceDefinitions
+{
+	/// <summary>
+	/// Base class of the config structures that a service reads.
+	/// </summary>
+	public class ConfigStructBase
+	{
+	}
+}
