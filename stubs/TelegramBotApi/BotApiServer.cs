@@ -87,9 +87,9 @@ namespace TelegramBotApi
 
 			lock (Messages)
 			{
-				if (!chatIds.TryGetValue(chat, out long id))
-					id = long.TryParse(chat, out id) ? id : -1000000000001 - chatIds.Count;
-				chatIds[chat] = id;
+				// A numeric chat_id is the chat's id; a named channel gets the next free id.
+				if (!long.TryParse(chat, out long id) && !chatIds.TryGetValue(chat, out id))
+					chatIds[chat] = id = -1000000000001 - chatIds.Count;
 				Messages.Add((chat, text));
 				Console.WriteLine(chat + ": " + text.Replace("\n", "\\n"));
 				body = new
