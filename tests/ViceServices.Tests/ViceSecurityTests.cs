@@ -44,6 +44,7 @@ namespace ViceServices.Tests
 
             Assert.Equal("secret text", aes.Decrypt(aes.Encrypt("secret text")));
             Assert.Equal("secret text", sharer.Decrypt(aes.Encrypt("secret text")));
+            Assert.NotEqual(aes.Encrypt("secret text"), aes.Encrypt("secret text"));
         }
 
         [Fact]

@@ -60,7 +60,7 @@ namespace ViceSecurity.Cryptography
         /// Generate an AES key with password (byte[]).
         /// </summary>
         /// <param name="key">Array of byte used as key to encrypt data</param>
-        /// <param name="iv">Array of byte used as initialization vector (IV)</param>
+        /// <param name="iv">Array of byte kept as initialization vector (IV); each message is encrypted with a new one</param>
         public AES(byte[] key, byte[] iv)
         {
             aes = Aes.Create();
@@ -90,14 +90,16 @@ namespace ViceSecurity.Cryptography
         /// Encrypt with AES.
         /// </summary>
         /// <param name="DataToEncrypt">Plaintext data to encrypt</param>
-        /// <returns>The encrypted data</returns>
+        /// <returns>The encrypted data, led by its initialization vector (IV)</returns>
         public string Encrypt(string DataToEncrypt)
         {
-            ICryptoTransform encryptor = aes.CreateEncryptor(aes.Key, aes.IV);
+            byte[] iv = RandomNumberGenerator.GetBytes(aes.BlockSize / 8);
+            ICryptoTransform encryptor = aes.CreateEncryptor(aes.Key, iv);
 
             byte[] encrypted;
             using (MemoryStream msEncrypt = new MemoryStream())
             {
+                msEncrypt.Write(iv, 0, iv.Length);
                 using (CryptoStream csEncrypt = new CryptoStream(msEncrypt, encryptor, CryptoStreamMode.Write))
                 {
                     using (StreamWriter swEncrypt = new StreamWriter(csEncrypt))
@@ -116,20 +118,20 @@ namespace ViceSecurity.Cryptography
         /// <summary>
         /// Decrypt with AES.
         /// </summary>
-        /// <param name="DataToDecrypt">Ciphertext data to decrypt</param>
+        /// <param name="DataToDecrypt">Ciphertext data to decrypt, led by its initialization vector (IV)</param>
         /// <returns>The decrypted data</returns>
         public string Decrypt(string DataToDecrypt)
         {
-            ICryptoTransform decryptor = aes.CreateDecryptor(aes.Key, aes.IV);
-
             byte[] cipher = Convert.FromBase64String(DataToDecrypt);
+
+            ICryptoTransform decryptor = aes.CreateDecryptor(aes.Key, cipher[..(aes.BlockSize / 8)]);
 
             // Declare the string used to hold
             // the decrypted text.
             string plaintext = null;
 
             // Create the streams used for decryption.
-            using (MemoryStream msDecrypt = new MemoryStream(cipher))
+            using (MemoryStream msDecrypt = new MemoryStream(cipher, aes.BlockSize / 8, cipher.Length - aes.BlockSize / 8))
             {
                 using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
                 {
