@@ -124,14 +124,15 @@ namespace ViceSecurity.Cryptography
         {
             byte[] cipher = Convert.FromBase64String(DataToDecrypt);
 
-            ICryptoTransform decryptor = aes.CreateDecryptor(aes.Key, cipher[..(aes.BlockSize / 8)]);
+            byte[] iv = cipher[..(aes.BlockSize / 8)];
+            ICryptoTransform decryptor = aes.CreateDecryptor(aes.Key, iv);
 
             // Declare the string used to hold
             // the decrypted text.
             string plaintext = null;
 
             // Create the streams used for decryption.
-            using (MemoryStream msDecrypt = new MemoryStream(cipher, aes.BlockSize / 8, cipher.Length - aes.BlockSize / 8))
+            using (MemoryStream msDecrypt = new MemoryStream(cipher, iv.Length, cipher.Length - iv.Length))
             {
                 using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
                 {
