@@ -137,9 +137,9 @@ namespace ViceSecurity.Authorization
                 "1234567890" +
                 "qwertyuiopasdfghjklzxcvbnm" +
                 "QWERTYUIOPASDFGHJKLZXCVBNM";
-            var salt = minLength < maxLength ? RandomNumberGenerator.GetInt32(minLength, maxLength) : minLength;
-            var stringBuilder = new StringBuilder(salt);
-            for (var i = 0; i < salt; i++)
+            var length = minLength < maxLength ? RandomNumberGenerator.GetInt32(minLength, maxLength) : minLength;
+            var stringBuilder = new StringBuilder(length);
+            for (var i = 0; i < length; i++)
             {
                 stringBuilder.Append(chars[RandomNumberGenerator.GetInt32(chars.Length)]);
             }
