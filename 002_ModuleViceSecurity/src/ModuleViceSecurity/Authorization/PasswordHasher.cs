@@ -59,8 +59,7 @@ namespace ViceSecurity.Authorization
             /*
              * Create a hashed password using PBKDF2
              */
-            HashProperties hashProperties = ComputeHash(password);
-            return hashProperties;
+            return ComputeHash(password);
         }
 
         /// <summary>
