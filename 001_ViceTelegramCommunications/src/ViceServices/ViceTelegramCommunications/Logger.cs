@@ -21,15 +21,15 @@ namespace ViceTelegramCommunications
 				Bot = null;
 			}
 		}
-		private static Logger telegramService;
+		private static Logger logger;
 		public bool IsDevelopment = false;
 		public static Logger GetLogger()
 		{
-			if (telegramService == null)
+			if (logger == null)
 			{
-				telegramService = new Logger();
+				logger = new Logger();
 			}
-			return telegramService;
+			return logger;
 		}
 
 		#region log handles
