@@ -14,7 +14,7 @@ namespace ViceTelegramCommunications
 			try
 			{
 				Bot = new TelegramBotClient(new TelegramBotClientOptions(Environment.GetEnvironmentVariable("TELEGRAM_BOT_TOKEN"), Environment.GetEnvironmentVariable("TELEGRAM_API_URL")));
-				GetLogOptions = GetDefauldLogOptions;
+				GetLogOptions = GetDefaultLogOptions;
 			}
 			catch (Exception ex)
 			{
@@ -43,7 +43,7 @@ namespace ViceTelegramCommunications
 			logOptions = GetLogOptions();
 			if (logOptions == null)
 			{
-				logOptions = GetDefauldLogOptions();
+				logOptions = GetDefaultLogOptions();
 				//If we cant get options, we will send a message to channel directly
 				if (IsDevelopment)
 					await Bot.SendMessage("@service_alerts_test", ServiceName + " >>\n\U0001F534 Error: Can`t UpdateLogOptionsAsync");
@@ -52,7 +52,7 @@ namespace ViceTelegramCommunications
 			}
 		}
 
-		private LogOptions GetDefauldLogOptions()
+		private LogOptions GetDefaultLogOptions()
 		{
 			return new LogOptions
 			{
