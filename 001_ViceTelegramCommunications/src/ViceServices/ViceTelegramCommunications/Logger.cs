@@ -193,7 +193,7 @@ namespace ViceTelegramCommunications
 			}
 		}
 
-		#endregion log handles
+		#endregion message handles
 
 		#region Bot
 		TelegramBotClient bot;
